@@ -2042,10 +2042,16 @@ namespace TagHealthTester
                         m_ComPort.Encoding = m_EncodingDef;
                         m_ComPort.ReadTimeout = m_ReadTimeoutDef;
                         m_ComPort.WriteTimeout = m_WriteTimeoutDef;
-                        // SerialPort.Open throws if the port is missing or busy. Nothing here
-                        // catches it, so the exception reaches the caller of ScanTags or
-                        // GetTagData.
-                        m_ComPort.Open();
+                        // SerialPort.Open throws if the port is missing or busy. That is a
+                        // failed open, so ScanTags and GetTagData return MsgStat_CannotOpenPort.
+                        try
+                        {
+                            m_ComPort.Open();
+                        }
+                        catch (Exception)
+                        {
+                            RetStat = false;
+                        }
                     }
                     return (RetStat);
 
