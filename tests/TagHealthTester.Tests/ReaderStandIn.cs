@@ -49,14 +49,12 @@ namespace TagHealthTester.Tests
 	{
 		public readonly TagTester Tester = new TagTester();
 		public readonly List<string> Lines = new List<string>();
-		public readonly List<int> Healths = new List<int>();
 		private readonly ManualResetEvent m_Stopped = new ManualResetEvent(false);
 		private Exception m_Error;
 
 		public ScanRun(string l_sPort, int l_iApparelType, params int[] l_aiAntAddr)
 		{
 			Tester.OutputConsole += (l_sText, l_bClear) => { lock (Lines) Lines.Add(l_sText); };
-			Tester.UpdateHealthBar += l_iHealth => { lock (Lines) Healths.Add(l_iHealth); };
 			Tester.TagTesterStopped += () => m_Stopped.Set();
 			TagTester.StartTestApparelParms l_Parms = new TagTester.StartTestApparelParms();
 			l_Parms.ComPortString = l_sPort;
