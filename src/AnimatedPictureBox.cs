@@ -322,11 +322,11 @@ namespace TagHealthTester {
 
 			// Setup the animated picture pointed to by the arrow graphics
 			try {
-				// A failure here is written to the console and swallowed. m_iFrameCount stays 0
-				// and the control shows nothing.
+				// A failure here is written to the console and passed on to the caller.
 				SetupGifImage(l_sGifPath);
 			} catch(Exception l_Exception) {
 				Console.WriteLine("Exception - AnimatedPictureBox() - {0}",l_Exception.Message);
+				throw;
 			}
 		}
 
@@ -511,7 +511,10 @@ namespace TagHealthTester {
 			gp.CloseAllFigures();
 
 			// Setup the region to be rendered within - consistent with the controls bsae border
-			// settings, drop the othe region on the floor.
+			// settings, releasing the one built before.
+			if (m_ExcludeDrawingRegion != null) {
+				m_ExcludeDrawingRegion.Dispose();
+			}
 			m_ExcludeDrawingRegion = new Region(new Rectangle(0, 0, this.Width, this.Height));
 			// An Xor of the full bounds with the rounded rectangle leaves only the four corner
 			// pieces outside the arcs. OnPaint excludes that region from the clip, so the image
@@ -528,8 +531,9 @@ namespace TagHealthTester {
 		public void SetGrayScale() {
 			// Ensure the animation is setup
 			if (m_GifImage != null) {
-				// Recast the animation as a bitmap
-				Bitmap l_TempBmp = (Bitmap) m_GifImage;
+				// Copy the current frame into a 32 bit bitmap: a GIF may load in an indexed format,
+				// which Graphics.FromImage refuses
+				Bitmap l_TempBmp = new Bitmap(m_GifImage);
 
 				// Set the graphics to draw with this bitmap on update
 				Graphics l_TempGraphics = Graphics.FromImage(l_TempBmp);
@@ -552,9 +556,13 @@ namespace TagHealthTester {
 				l_TempImageAttributes.Dispose();
 
 				// Update the control to render in grayscale - the result of using the color matrix
+				Image l_OldImage = Image;
 				Image = l_TempBmp;
-				// l_TempBmp is a cast of m_GifImage, not a copy, so the drawing above changes the
-				// GIF object itself.
+				// l_TempBmp is a copy, so the GIF keeps its colours for the next frame shown. An
+				// earlier gray copy is released here.
+				if (l_OldImage != m_GifImage) {
+					l_OldImage.Dispose();
+				}
 				this.Invalidate();
 			}
 		}

@@ -53,7 +53,7 @@ namespace TagHealthTester
 			set
 			{
 				m_ButtonRect = value;
-				m_OffsetRect = new RectangleF( m_ButtonRect.X, m_ButtonRect.Y, m_ButtonRect.Width, m_ButtonRect.Height );
+				m_OffsetRect = new RectangleF( m_ButtonRect.X + m_fOffsetValue, m_ButtonRect.Y + m_fOffsetValue, m_ButtonRect.Width, m_ButtonRect.Height );
 			}
 		}
 

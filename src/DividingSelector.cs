@@ -101,7 +101,7 @@ namespace TagHealthTester
 
             m_SelectorFillBrush = new SolidBrush(Color.Gray);
             m_SelectorSelectedBrush = new SolidBrush(Color.DarkGray);
-            m_SelectorOutlinePen = new Pen(new SolidBrush(Color.LightGray));
+            m_SelectorOutlinePen = new Pen(Color.LightGray);
             m_SelectorOutlinePen.Width = 2.0f;
             m_TextFont = new Font(m_sDefaultFont, m_iDefaultFontSize, FontStyle.Bold | FontStyle.Italic);
             m_TextBrush = new SolidBrush(Color.White);
@@ -197,7 +197,12 @@ namespace TagHealthTester
         {
             m_COMNames.Clear();
             m_SubRegions.Clear();
+            foreach (Button l_CurrentButton in m_COMPortButtons)
+            {
+                l_CurrentButton.Dispose();
+            }
             m_COMPortButtons.Clear();
+            Invalidate();
         }
 
         /// <summary>
@@ -223,6 +228,10 @@ namespace TagHealthTester
                 int l_iCurrentIndex = 0;
 
                 // Clear buttons, and then create buttons based on subregions.
+                foreach (Button l_CurrentButton in m_COMPortButtons)
+                {
+                    l_CurrentButton.Dispose();
+                }
                 m_COMPortButtons.Clear();
                 // Names are paired with regions in the order SubDivideRectangle added them, so
                 // names fill the top and left regions first.
@@ -319,14 +328,19 @@ namespace TagHealthTester
         {
             foreach (Button l_CurrentButton in m_COMPortButtons)
             {
-                // Only the first button whose name matches exactly (case-sensitive) is marked.
-                // Other buttons keep their state, and nothing is invalidated here.
+                // Only the first button whose name matches exactly (case-sensitive) is marked,
+                // and the others are deselected. With no match the selection stays.
                 if (string.Compare(l_CurrentButton.Name, l_sTarget) == 0)
                 {
+                    foreach (Button l_OtherButton in m_COMPortButtons)
+                    {
+                        l_OtherButton.Selected = false;
+                    }
                     l_CurrentButton.Selected = true;
                     break;
                 }
             }
+            Invalidate();
         }
 
         /// <summary>

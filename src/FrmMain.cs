@@ -365,8 +365,8 @@ namespace TagHealthTester
                 DlgAnimPicBoxStop.ResetAnimation();
                 DlgAnimPicBoxStart.StopAnimation();
                 DlgAnimPicBoxStart.ResetAnimation();
-                DlgAnimPicBoxLeftArrow.SetCurrentFrame(2);
-                DlgAnimPicBoxRightArrow.SetCurrentFrame(2);
+                DlgAnimPicBoxLeftArrow.SetCurrentFrame(0);
+                DlgAnimPicBoxRightArrow.SetCurrentFrame(0);
                 // Zero halts TimerTick's countdown. The bar still takes one last decrement below.
                 m_iScanTime = 0;
                 UpdateTestTimeBar();
@@ -522,10 +522,10 @@ namespace TagHealthTester
             DlgAnimPicBoxAssetTag.BackColor = System.Drawing.Color.Transparent; 
             GifStream = HealthTesterAssembly.GetManifestResourceStream("TagHealthTester.Resources.LeftArrowAnim.gif");
             DlgAnimPicBoxLeftArrow.SetupGifImage(GifStream);
-            DlgAnimPicBoxLeftArrow.SetCurrentFrame(2);
+            DlgAnimPicBoxLeftArrow.SetCurrentFrame(0);
             GifStream = HealthTesterAssembly.GetManifestResourceStream("TagHealthTester.Resources.RightArrowAnim.gif");
             DlgAnimPicBoxRightArrow.SetupGifImage(GifStream);
-            DlgAnimPicBoxRightArrow.SetCurrentFrame(2);
+            DlgAnimPicBoxRightArrow.SetCurrentFrame(0);
             GifStream = HealthTesterAssembly.GetManifestResourceStream("TagHealthTester.Resources.PowerButtonAnim.gif");
             DlgAnimPicBoxPower.SetupGifImage(GifStream);
             GifStream = HealthTesterAssembly.GetManifestResourceStream("TagHealthTester.HealthTesterIcon.ico");

@@ -170,10 +170,10 @@ namespace TagHealthTester
             m_BevelBrush = new SolidBrush(Color.FromArgb(64, 64, 64, 64));
             // A pen strokes centred on the path. Along the left, top and bottom edges at 0 and
             // 240, half of this 8-pixel stroke falls outside the control and is clipped.
-            m_BevelPen = new Pen(new SolidBrush(Color.FromArgb(192, 255, 255, 255)), 8.0f);
+            m_BevelPen = new Pen(Color.FromArgb(192, 255, 255, 255), 8.0f);
 
             /* Prepare Scan line Effect */
-            m_ScanLinePen = new Pen(new SolidBrush(Color.FromArgb(64, 128, 255, 0)), 1f);
+            m_ScanLinePen = new Pen(Color.FromArgb(64, 128, 255, 0), 1f);
             // This holds the spacing between scan lines rather than a count: 240 / 30 = 8 pixels.
             // It is computed once, so resizing changes how many lines are drawn but not their
             // spacing.
@@ -437,14 +437,15 @@ namespace TagHealthTester
          */
         private void DecrementTextBounds()
         {
-            // When start is already 0, only end moves, so the window becomes one line shorter
-            // instead of sliding.
+            // When start is already 0, the window stays in place, and end moves only when it
+            // passes the last line.
             if (m_iWindowStart > 0)
             {
                 m_iWindowStart--;
+                m_iWindowEnd--;
             }
 
-            if (m_iWindowEnd > 0)
+            if (m_iWindowEnd > m_sLineBuffer.Count)
             {
                 m_iWindowEnd--;
             }
@@ -482,6 +483,7 @@ namespace TagHealthTester
                 */
                 m_iWindowStart++;
                 m_iWindowEnd++;
+                m_bPositionBarVisible = true;
             }
             else
             {
@@ -584,6 +586,7 @@ namespace TagHealthTester
                 /* Draw the text lines in a visible window drawn based on indices */
                 pe.Graphics.DrawString(m_sDrawnText , m_TextFont, m_TextBrush, 
                     (RectangleF)m_TextBounds, l_TextFormat);
+                l_TextFormat.Dispose();
             }
 
             // PictureBox drawing and Paint handlers run after this method, so anything they draw

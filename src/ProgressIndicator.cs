@@ -87,7 +87,7 @@ namespace TagHealthTester
         {
             get
             {
-                return m_iCountDownVal;
+                return m_iCountDownStartVal;
             }
             set
             {
@@ -305,6 +305,8 @@ namespace TagHealthTester
                 if (m_TextBrushCountDown != null) { m_TextBrushCountDown.Dispose(); m_TextBrushCountDown = null; }
                 if (m_TextFormat != null) { m_TextFormat.Dispose(); m_TextFormat = null; }
 
+                if (m_BackDrawPath != null) { m_BackDrawPath.Dispose(); m_BackDrawPath = null; }
+
                 if(m_IndicatorPaths != null)
                 {
                     foreach(GraphicsPath l_Path in m_IndicatorPaths)
@@ -404,6 +406,8 @@ namespace TagHealthTester
                 // circle at 360.
                 l_fStartAngle += m_fSectionAngle + m_fSeparatorAngle;
             }
+
+            l_tempPath.Dispose();
 
             // This also runs at the end of the constructor, so the control ends up enabled despite
             // the Enabled = false at the top of the constructor.

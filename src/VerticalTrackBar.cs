@@ -86,10 +86,10 @@ namespace TagHealthTester
 		    Enabled = true;
 		    DoubleBuffered = true;
 
-            m_OutlinePen = new Pen(new SolidBrush(Color.LightGray));
+            m_OutlinePen = new Pen(Color.LightGray);
             m_OutlinePen.Width = 4;
 
-            m_TickPen = new Pen(new SolidBrush(Color.Gray));
+            m_TickPen = new Pen(Color.Gray);
             m_TickPen.Width = 1;
 
 		    m_BackFillBrush = new SolidBrush( Color.Gray );

@@ -498,17 +498,17 @@ namespace TagHealthTester
                     if (RetCode == MsgStat_OK_NoMoreTags) moreTags = false;
                     // moreTags is tested first, so Tag.Length is read only after a reply with tags
                     // pending, when the array has been allocated. Batches are requested until a
-                    // reply reports no more tags or the array is full.
+                    // reply reports no more tags, a batch fails or the array is full.
                     while (moreTags && (Tags.NumTags < Tags.Tag.Length))
                     {
                         retcode = ReturnNextTags(DestAddr, ref Tags);
                         if (retcode == MsgStat_OK_NoMoreTags) moreTags = false;
-                        // A failed batch leaves moreTags unchanged, so the loop asks for another
-                        // batch and the overall result becomes MsgStat_OK_MsgERR.
+                        // A failed batch ends the loop with the tags read so far, and the overall
+                        // result becomes MsgStat_OK_MsgERR.
                         if (retcode < 0)
                         {
                             RetCode = MsgStat_OK_MsgERR;
-                            continue;
+                            break;
                         }
                         // Keeps the highest non-negative status: MsgStat_OK_MsgERR (2) outranks
                         // MsgStat_OK_NoMoreTags (1), which outranks MsgStat_OK (0).

@@ -8,6 +8,8 @@ program sends from the tags listed in a tag file, one tag a line:
     <antenna address> <tag class> <ID as 16 hex digits> [ext=HHHH] [d<N>=HHHH,HHHH,...]
 
 A line holding only an address declares an antenna with no tags; '#' starts a comment.
+A line '<antenna address> quiet-next' makes that antenna leave next-batch requests unanswered,
+as a reader that stops answering after its first scan reply.
 Antenna addresses not named in the file stay silent. Mono needs stubs/ptyioctl.so preloaded
 to open a pseudo-terminal as a serial port.
 
@@ -57,7 +59,7 @@ def check_ok(frame):
 
 
 def read_tag_file(path):
-    antennas = {}
+    antennas, quiet_next = {}, set()
     with open(path) as tag_file:
         for line in tag_file:
             fields = line.split('#', 1)[0].split()
@@ -65,6 +67,9 @@ def read_tag_file(path):
                 continue
             tags = antennas.setdefault(int(fields[0]), [])
             if len(fields) == 1:
+                continue
+            if fields[1] == 'quiet-next':
+                quiet_next.add(int(fields[0]))
                 continue
             tag = {'class': int(fields[1]), 'id': bytes.fromhex(fields[2]), 'ext': None, 'data': {}}
             for field in fields[3:]:
@@ -74,7 +79,7 @@ def read_tag_file(path):
                 else:
                     tag['data'][int(key[1:])] = [int(word, 16) for word in value.split(',')]
             tags.append(tag)
-    return antennas
+    return antennas, quiet_next
 
 
 def matches(tag, tag_class, use_mask, mask_bits, mask):
@@ -96,8 +101,9 @@ def read_mask(data, offset):
 
 
 class Reader:
-    def __init__(self, antennas):
+    def __init__(self, antennas, quiet_next):
         self.antennas = antennas
+        self.quiet_next = quiet_next
         self.pending = {}       # antenna address -> tag records not yet sent
 
     def batch(self, address):
@@ -143,7 +149,7 @@ class Reader:
         if len(frame) < 7 or frame[0] != CMD or not check_ok(frame):
             return None
         dest, src, num = dec(frame[1]), dec(frame[2]), dec(frame[3])
-        if dest not in self.antennas:
+        if dest not in self.antennas or (dest in self.quiet_next and frame[4] == NEXT):
             return None
         msg_type, data = self.answer(dest, frame[4:-3])
         return make_frame(msg_type, src, dest, num, data)
@@ -153,7 +159,7 @@ def main():
     if len(sys.argv) not in (2, 3):
         sys.exit(__doc__)
     link = sys.argv[2] if len(sys.argv) == 3 else '/dev/ttyUSB0'
-    reader = Reader(read_tag_file(sys.argv[1]))
+    reader = Reader(*read_tag_file(sys.argv[1]))
     master, slave = pty.openpty()
     tty.setraw(slave)
     if os.path.islink(link):

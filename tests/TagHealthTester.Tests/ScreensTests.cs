@@ -2,6 +2,7 @@ namespace TagHealthTester.Tests
 {
 	using System;
 	using System.Drawing;
+	using System.IO;
 	using System.Reflection;
 	using System.Windows.Forms;
 	using Xunit;
@@ -12,6 +13,12 @@ namespace TagHealthTester.Tests
 		private static readonly string[] m_asApparel = {"DlgAnimPicBoxYellowVest", "DlgAnimPicBoxOrangeVest",
 		                                                "DlgAnimPicBoxHardHat", "DlgAnimPicBoxDetectionDome",
 		                                                "DlgAnimPicBoxBapTag", "DlgAnimPicBoxAssetTag"};
+
+		/// <summary>
+		/// A 1 x 1 GIF of three frames, each one orange (200, 100, 50) pixel.
+		/// </summary>
+		private static readonly byte[] m_abThreeFrameGif = Convert.FromBase64String(
+			"R0lGODlhAQABAIAAAMhkMv///yH5BAAKAAAALAAAAAABAAEAAAICRAEAIfkEAAoAAAAsAAAAAAEAAQAAAgJEAQAh+QQACgAAACwAAAAAAQABAAACAkQBADs=");
 
 		/// <summary>
 		/// Raises a protected event method (OnMouseClick, OnFormClosing, ...) as Windows Forms
@@ -39,9 +46,13 @@ namespace TagHealthTester.Tests
 		{
 			Properties.Settings.Default.ApparelType = TagTester.ApparelTypeVest14;
 			using (FrmMain l_FrmMain = new FrmMain()) {
+				// A GIF loads in an indexed format; deselecting must still gray it.
+				AnimatedPictureBox l_OrangeVest = (AnimatedPictureBox)l_FrmMain.Controls["DlgAnimPicBoxOrangeVest"];
+				l_OrangeVest.SetupGifImage(new MemoryStream(m_abThreeFrameGif));
 				ClickOn(l_FrmMain, "DlgAnimPicBoxHardHat");
 				Assert.True(((AnimatedPictureBox)l_FrmMain.Controls["DlgAnimPicBoxHardHat"]).Selected);
 				Assert.False(((AnimatedPictureBox)l_FrmMain.Controls["DlgAnimPicBoxYellowVest"]).Selected);
+				Assert.Equal(Color.FromArgb(124, 124, 124), ((Bitmap)l_OrangeVest.Image).GetPixel(0, 0));
 				Raise(l_FrmMain, typeof(Form), "OnFormClosing", new FormClosingEventArgs(CloseReason.UserClosing, false));
 			}
 			Properties.Settings.Default.Reload();
@@ -49,9 +60,14 @@ namespace TagHealthTester.Tests
 		}
 
 		[Fact]
-		public void RightArrowMovesEveryPictureOnePlace()
+		public void RightArrowMovesEveryPictureOnePlaceAfterAScan()
 		{
 			using (FrmMain l_FrmMain = new FrmMain()) {
+				// Start puts the arrows on frame 2, in which their clicks are ignored.
+				AnimatedPictureBox l_RightArrow = (AnimatedPictureBox)l_FrmMain.Controls["DlgAnimPicBoxRightArrow"];
+				l_RightArrow.SetupGifImage(new MemoryStream(m_abThreeFrameGif));
+				l_RightArrow.SetCurrentFrame(2);
+				l_FrmMain.HandleTagTesterStopped();
 				Point[] l_aBefore = Array.ConvertAll(m_asApparel, l_sName => l_FrmMain.Controls[l_sName].Location);
 				ClickOn(l_FrmMain, "DlgAnimPicBoxRightArrow");
 				for (int i = 0; i < m_asApparel.Length; i++) {
@@ -157,14 +173,16 @@ namespace TagHealthTester.Tests
 		}
 
 		[Fact]
-		public void CountdownStopsAtZero()
+		public void CountdownStopsAtZeroAndKeepsItsStartValue()
 		{
 			using (ProgressIndicator l_Gauge = new ProgressIndicator()) {
 				l_Gauge.NumSections = 20;
 				for (int i = 0; i < 21; i++) {
 					l_Gauge.DecrementCount();
 				}
-				Assert.Equal(0, (int)l_Gauge.CountDownStartValue);
+				FieldInfo l_Count = typeof(ProgressIndicator).GetField("m_iCountDownVal", BindingFlags.NonPublic | BindingFlags.Instance);
+				Assert.Equal((ushort)0, l_Count.GetValue(l_Gauge));
+				Assert.Equal(20, (int)l_Gauge.CountDownStartValue);
 			}
 		}
 	}

@@ -36,6 +36,19 @@ namespace TagHealthTester.Tests
 		}
 
 		[Fact]
+		public void VestPassesWhenTheReaderLeavesNextBatchRequestsUnanswered()
+		{
+			// Antenna 5 answers a scan with 7 of its 14 tags and then no request for the rest.
+			List<string> l_Lines = new List<string>(Vest14());
+			l_Lines.Add("5 quiet-next");
+			using (ReaderStandIn l_Reader = new ReaderStandIn(l_Lines.ToArray())) {
+				ScanRun l_Run = new ScanRun(l_Reader.Port, TagTester.ApparelTypeVest14, 5, 6);
+				Assert.Equal(new string[] {"Test completed", "Vest (14 tag) test results:", "PASS: 100%"},
+				             l_Run.Result());
+			}
+		}
+
+		[Fact]
 		public void VestMissingUncoveredPositionsFailsAtTimeoutWithPartialHealth()
 		{
 			using (ReaderStandIn l_Reader = new ReaderStandIn(Vest14(13, 14))) {
