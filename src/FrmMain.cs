@@ -59,7 +59,7 @@ namespace TagHealthTester
         /// <summary>
         /// Defaults to 1, the same code SelectYellowVest uses.
         /// </summary>
-        private int m_iApparelType = m_iAddrPC; //default to PC
+        private int m_iApparelType = TagTester.ApparelTypeVest14;
         private bool m_bIsKioskMode = false;
         private bool m_bIsDisposed = false;
         private System.ComponentModel.IContainer components = null;
@@ -128,11 +128,11 @@ namespace TagHealthTester
                 string LastComPortSelected = Properties.Settings.Default.SerialPort;
                 int SelectedComPortIndex = 0;
                 int Counter = 0;
-                foreach (string ST in ComPorts) {
-                    m_FrmSettings.ComSelectionMenu.AddItem(ST);
+                foreach (string ComPortName in ComPorts) {
+                    m_FrmSettings.ComSelectionMenu.AddItem(ComPortName);
 			        // If the saved port is gone, the index stays 0 and the first listed port is
 			        // selected.
-			        if (ST == LastComPortSelected)
+			        if (ComPortName == LastComPortSelected)
 				        SelectedComPortIndex = Counter;
                     Counter += 1;
                 }
@@ -143,42 +143,42 @@ namespace TagHealthTester
 			
 			//Setup the app settings
             m_iApparelType = Properties.Settings.Default.ApparelType;
-            if (m_iApparelType == 1) {
+            if (m_iApparelType == TagTester.ApparelTypeVest14) {
                 DlgAnimPicBoxYellowVest.Selected = true;
                 DeselectOrangeVest();
                 DeselectHardHat();
                 DeselectDetectionDome();
                 DeselectBapTag();
                 DeselectAssetTag();
-            } else if (m_iApparelType == 3) {
+            } else if (m_iApparelType == TagTester.ApparelTypeVest15) {
                 DeselectYellowVest();
                 DlgAnimPicBoxOrangeVest.Selected = true;
                 DeselectHardHat();
                 DeselectDetectionDome();
                 DeselectBapTag();
                 DeselectAssetTag();
-            } else if (m_iApparelType == 2) {
+            } else if (m_iApparelType == TagTester.ApparelTypeHat) {
                 DeselectYellowVest();
                 DeselectOrangeVest();
                 DlgAnimPicBoxHardHat.Selected = true;
                 DeselectDetectionDome();
                 DeselectBapTag();
                 DeselectAssetTag();
-            } else if (m_iApparelType == 5) {
+            } else if (m_iApparelType == TagTester.ApparelTypeDome5) {
                 DeselectYellowVest();
                 DeselectOrangeVest();
                 DeselectHardHat();
                 DlgAnimPicBoxDetectionDome.Selected = true;
                 DeselectBapTag();
                 DeselectAssetTag();
-            } else if(m_iApparelType == 4) {
+            } else if(m_iApparelType == TagTester.ApparelTypeBAPTag) {
                 DeselectYellowVest();
                 DeselectOrangeVest();
                 DeselectHardHat();
                 DeselectDetectionDome();
                 DlgAnimPicBoxBapTag.Selected = true;
                 DeselectAssetTag();
-            } else if(m_iApparelType == 6) {
+            } else if(m_iApparelType == TagTester.ApparelTypeAssetTag) {
                 DeselectYellowVest();
                 DeselectOrangeVest();
                 DeselectHardHat();
@@ -286,10 +286,10 @@ namespace TagHealthTester
 		{
             if (!m_bNoCOMAvail) {
                 DlgAnimPicBoxStop.ResetAnimation();
-                // Frame 2 is the state in which OnMouseClick ignores arrow clicks, so the carousel
-                // cannot move during a scan.
-                DlgAnimPicBoxLeftArrow.SetCurrentFrame(2);
-                DlgAnimPicBoxRightArrow.SetCurrentFrame(2);
+                // The ghosted frame is the state in which OnMouseClick ignores arrow clicks, so the
+                // carousel cannot move during a scan.
+                DlgAnimPicBoxLeftArrow.SetCurrentFrame((int)AnimatedPictureBox.Keyframes.GHOSTEDARROW);
+                DlgAnimPicBoxRightArrow.SetCurrentFrame((int)AnimatedPictureBox.Keyframes.GHOSTEDARROW);
                 ShowSelectedApparel();
                 m_bScanStarted = true;
                 DlgAnimPicBoxStart.StartAnimation();
@@ -365,8 +365,8 @@ namespace TagHealthTester
                 DlgAnimPicBoxStop.ResetAnimation();
                 DlgAnimPicBoxStart.StopAnimation();
                 DlgAnimPicBoxStart.ResetAnimation();
-                DlgAnimPicBoxLeftArrow.SetCurrentFrame(0);
-                DlgAnimPicBoxRightArrow.SetCurrentFrame(0);
+                DlgAnimPicBoxLeftArrow.SetCurrentFrame((int)AnimatedPictureBox.Keyframes.SOLIDARROW);
+                DlgAnimPicBoxRightArrow.SetCurrentFrame((int)AnimatedPictureBox.Keyframes.SOLIDARROW);
                 // Zero halts TimerTick's countdown. The bar still takes one last decrement below.
                 m_iScanTime = 0;
                 UpdateTestTimeBar();
@@ -522,10 +522,10 @@ namespace TagHealthTester
             DlgAnimPicBoxAssetTag.BackColor = System.Drawing.Color.Transparent; 
             GifStream = HealthTesterAssembly.GetManifestResourceStream("TagHealthTester.Resources.LeftArrowAnim.gif");
             DlgAnimPicBoxLeftArrow.SetupGifImage(GifStream);
-            DlgAnimPicBoxLeftArrow.SetCurrentFrame(0);
+            DlgAnimPicBoxLeftArrow.SetCurrentFrame((int)AnimatedPictureBox.Keyframes.SOLIDARROW);
             GifStream = HealthTesterAssembly.GetManifestResourceStream("TagHealthTester.Resources.RightArrowAnim.gif");
             DlgAnimPicBoxRightArrow.SetupGifImage(GifStream);
-            DlgAnimPicBoxRightArrow.SetCurrentFrame(0);
+            DlgAnimPicBoxRightArrow.SetCurrentFrame((int)AnimatedPictureBox.Keyframes.SOLIDARROW);
             GifStream = HealthTesterAssembly.GetManifestResourceStream("TagHealthTester.Resources.PowerButtonAnim.gif");
             DlgAnimPicBoxPower.SetupGifImage(GifStream);
             GifStream = HealthTesterAssembly.GetManifestResourceStream("TagHealthTester.HealthTesterIcon.ico");
@@ -574,9 +574,9 @@ namespace TagHealthTester
                     string strSystemPath = Environment.GetFolderPath(Environment.SpecialFolder.System);
                     // Quotes are stripped from the path, and one pair is put back around it for
                     // msiexec.
-                    ProcessStartInfo StartTester = new ProcessStartInfo(strSystemPath + "\\msiexec.exe",
-                                                                        "/i \"" + strPathAndFileName.Replace("\"", "") + "\"");
-                    Process.Start(StartTester);
+                    ProcessStartInfo StartInstaller = new ProcessStartInfo(strSystemPath + "\\msiexec.exe",
+                                                                           "/i \"" + strPathAndFileName.Replace("\"", "") + "\"");
+                    Process.Start(StartInstaller);
                     Close();
                     Application.Exit();
                     // The process ends here, so the form is never shown after the installer
@@ -616,8 +616,8 @@ namespace TagHealthTester
                     try {
                         // Convert.ToChar throws unless the argument is exactly one character, and
                         // anything but 'K' or 'k' gives desktop mode.
-                        char chTimerValue = Convert.ToChar(astrCmdLinePars[iParameter + 1]);
-                        switch (Char.ToUpper(chTimerValue)) {
+                        char chOpMode = Convert.ToChar(astrCmdLinePars[iParameter + 1]);
+                        switch (Char.ToUpper(chOpMode)) {
                             case 'D':
                                 m_bIsKioskMode = false;
                                 break;
@@ -835,13 +835,13 @@ namespace TagHealthTester
                         (l_EventArgs.X <= DlgAnimPicBoxLeftArrow.Bounds.Right)) &&
                         ((l_EventArgs.Y >= DlgAnimPicBoxLeftArrow.Bounds.Top) &&
                         (l_EventArgs.Y <= DlgAnimPicBoxLeftArrow.Bounds.Bottom))) {
-                if (!m_bScanStarted && (DlgAnimPicBoxLeftArrow.CurrentFrame != 2)) {
-                    DlgAnimPicBoxLeftArrow.SetCurrentFrame(1);
+                if (!m_bScanStarted && (DlgAnimPicBoxLeftArrow.CurrentFrame != (int)AnimatedPictureBox.Keyframes.GHOSTEDARROW)) {
+                    DlgAnimPicBoxLeftArrow.SetCurrentFrame((int)AnimatedPictureBox.Keyframes.PRESSARROW);
                     // Refresh paints the pressed frame before Sleep blocks the UI thread for 100
                     // ms.
                     this.Refresh();
                     Thread.Sleep(100);
-                    DlgAnimPicBoxLeftArrow.SetCurrentFrame(0);
+                    DlgAnimPicBoxLeftArrow.SetCurrentFrame((int)AnimatedPictureBox.Keyframes.SOLIDARROW);
                     // The left arrow moves the pictures right, and the right arrow moves them
                     // left.
                     ShiftApparelRight();
@@ -850,11 +850,11 @@ namespace TagHealthTester
                         (l_EventArgs.X <= DlgAnimPicBoxRightArrow.Bounds.Right)) &&
                         ((l_EventArgs.Y >= DlgAnimPicBoxRightArrow.Bounds.Top) &&
                         (l_EventArgs.Y <= DlgAnimPicBoxRightArrow.Bounds.Bottom))) {
-                if (!m_bScanStarted && (DlgAnimPicBoxRightArrow.CurrentFrame != 2)) {
-                    DlgAnimPicBoxRightArrow.SetCurrentFrame(1);
+                if (!m_bScanStarted && (DlgAnimPicBoxRightArrow.CurrentFrame != (int)AnimatedPictureBox.Keyframes.GHOSTEDARROW)) {
+                    DlgAnimPicBoxRightArrow.SetCurrentFrame((int)AnimatedPictureBox.Keyframes.PRESSARROW);
                     this.Refresh();
                     Thread.Sleep(100);
-                    DlgAnimPicBoxRightArrow.SetCurrentFrame(0);
+                    DlgAnimPicBoxRightArrow.SetCurrentFrame((int)AnimatedPictureBox.Keyframes.SOLIDARROW);
                     ShiftApparelLeft();
                 }
             }
@@ -900,42 +900,42 @@ namespace TagHealthTester
 		
         private void SelectYellowVest()
 		{
-            m_iApparelType = 1;
+            m_iApparelType = TagTester.ApparelTypeVest14;
             DlgAnimPicBoxYellowVest.Selected = true;
             DlgAnimPicBoxYellowVest.StartAnimation();
 		}
 		
         private void SelectOrangeVest()
 		{
-            m_iApparelType = 3;
+            m_iApparelType = TagTester.ApparelTypeVest15;
             DlgAnimPicBoxOrangeVest.Selected = true;
             DlgAnimPicBoxOrangeVest.StartAnimation();
 		}
 		
         private void SelectHardHat()
 		{
-            m_iApparelType = 2;
+            m_iApparelType = TagTester.ApparelTypeHat;
             DlgAnimPicBoxHardHat.Selected = true;
             DlgAnimPicBoxHardHat.StartAnimation();
 		}
 		
         private void SelectDetectionDome()
 		{
-            m_iApparelType = 5;
+            m_iApparelType = TagTester.ApparelTypeDome5;
             DlgAnimPicBoxDetectionDome.Selected = true;
             DlgAnimPicBoxDetectionDome.StartAnimation();
 		}
 		
         private void SelectBapTag()
 		{
-            m_iApparelType = 4;
+            m_iApparelType = TagTester.ApparelTypeBAPTag;
             DlgAnimPicBoxBapTag.Selected = true;
             DlgAnimPicBoxBapTag.StartAnimation();
 		}
 		
         private void SelectAssetTag()
 		{
-            m_iApparelType = 6;
+            m_iApparelType = TagTester.ApparelTypeAssetTag;
             DlgAnimPicBoxAssetTag.Selected = true;
             DlgAnimPicBoxAssetTag.StartAnimation();
 		}

@@ -88,7 +88,7 @@ namespace TagHealthTester
 				// The press frame is drawn and Refresh paints it at once, because the UI thread is
 				// blocked during the sleep and no queued paint would run. Clicks made during the
 				// 500 ms wait are handled only after it.
-				ReturnButton.SetCurrentFrame( 1 );
+				ReturnButton.SetCurrentFrame( (int)AnimatedPictureBox.Keyframes.PRESSARROW );
 				Refresh();
 				Thread.Sleep( m_iMenuReturnDelay );
 

@@ -19,9 +19,8 @@ namespace TagHealthTester
         // Tag IDs
         private const int m_TagID_BitsPerByte = 8;
         /// <summary>
-        /// The ID is 8 bytes with the tag position in byte 7. Several methods index byte 7
-        /// directly, and m_TagIDMask assumes this layout, so changing an offset or the length means
-        /// updating those too.
+        /// The ID is 8 bytes with the tag position in byte 7. m_TagIDMask assumes this layout, so
+        /// changing an offset or the length means updating it too.
         /// </summary>
         private const int m_TagIDOffset = 0;
         private const int m_TagIDLength = 8;
@@ -601,9 +600,9 @@ namespace TagHealthTester
                 OnOutputConsole(String.Format("Searching for apparel type: {0}", ApparelTypeToString(m_TagTestInfo[TagTestInfoIndex].ApparelType)), false);
                 String OutputStr;
                 if (NumAntAddrs == 1)
-                    OutputStr = String.Format("Using antenna with RS485 address: ");
+                    OutputStr = "Using antenna with RS485 address: ";
                 else
-                    OutputStr = String.Format("Using antennas with RS485 addresses: ");
+                    OutputStr = "Using antennas with RS485 addresses: ";
                 for (i = 0; i < NumAntAddrs; i++)
                 {
                     if (i == 0)
@@ -718,7 +717,7 @@ namespace TagHealthTester
 
                                     // Selects the single ID at this position so that only that tag
                                     // is sought.
-                                    ScanParms.MaskArray[7] = MissingTagPos;
+                                    ScanParms.MaskArray[m_TagIDTagPositionOff] = MissingTagPos;
                                     int ScanRet;
                                     if ((ScanRet = RFIDCom.ScanTags(ComPortString, AntAddr[CurrAntAddrIndex], ref ScanParms, ref TagsReturn)) < 0)
                                     {
@@ -765,12 +764,12 @@ namespace TagHealthTester
                     // Because a timeout sets Complete above, only a stop request prints "Test
                     // interrupted".
                     if (Complete)
-                        OnOutputConsole(String.Format("Test completed"), false);
+                        OnOutputConsole("Test completed", false);
                     else
-                        OnOutputConsole(String.Format("Test interrupted"), false); 
+                        OnOutputConsole("Test interrupted", false); 
 
                     if (!FoundDominantTagID)
-                        OnOutputConsole(String.Format("No apparel found"), false);
+                        OnOutputConsole("No apparel found", false);
                     else
                     {
                         if (Complete)
@@ -872,7 +871,7 @@ namespace TagHealthTester
                         for (i = 0; i < Positions.Length; i++)
                         {
                             // Update the dominant tag ID with the tag position
-                            TagID[7] = Positions[i];
+                            TagID[m_TagIDTagPositionOff] = Positions[i];
                             // Assume the antenna does not match
                             AntMatch = false;
                             // For each antenna, check if the data matches
@@ -1132,7 +1131,7 @@ namespace TagHealthTester
                 OrigTagID = (byte[])Tags.Tag[i].TagID.Clone();
 
                 // save the tag position
-                TagPos = OrigTagID[7];
+                TagPos = OrigTagID[m_TagIDTagPositionOff];
                 // Mask the dominant tag ID
                 MaskArray(OrigTagID, m_TagIDMask, 0);
 
@@ -1255,18 +1254,18 @@ namespace TagHealthTester
                 // inserted key is an array nothing else holds.
                 TagID = (byte[])Tags.Tag[i].TagID.Clone();
                 // save the apparel ID
-                ApparelID = TagID[1];
+                ApparelID = TagID[m_TagIDApparelTypeOff];
                 // if we have wanted apparel ID
                 if ((ApparelID == m_TagTestInfo[TagTestInfoIndex].ApparelType))
                 {
                     // Save the tag type
-                    TagType = TagID[0];
+                    TagType = TagID[m_TagIDTagTypeOff];
                     // if we have chosen proper tag type
                     if ((m_TagTestInfo[TagTestInfoIndex].TagType == TagTestInfo.TagTypeAny) ||
                         (TagType == m_TagTestInfo[TagTestInfoIndex].TagType))
                     {
                         // save the tag position
-                        TagPos = TagID[7];
+                        TagPos = TagID[m_TagIDTagPositionOff];
                         // Mask the Tag ID before putting in dictionary
                         MaskArray(TagID, m_TagIDMask, 0);
                         // If the Tag ID already exists
@@ -1370,7 +1369,7 @@ namespace TagHealthTester
                     {
                         for (int i = 0; i < Length; i++)
                         {
-                            res += String.Format("{0}", Array[Offset + i].ToString("X2"));
+                            res += Array[Offset + i].ToString("X2");
                         }
                     }
                 }
