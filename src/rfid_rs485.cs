@@ -478,7 +478,7 @@ namespace TagHealthTester
         public int ScanTags(string ComPortString, int DestAddr,
                             ref ScanTagParms ScanTagParameters, ref TagReturn Tags)
         {
-            int retcode = 0;
+            int BatchRetCode = 0;
             int RetCode = MsgStat_CannotOpenPort;
 
             // Results are reset first, so a caller sees no tags if nothing is read. The count is
@@ -501,19 +501,19 @@ namespace TagHealthTester
                     // reply reports no more tags, a batch fails or the array is full.
                     while (moreTags && (Tags.NumTags < Tags.Tag.Length))
                     {
-                        retcode = ReturnNextTags(DestAddr, ref Tags);
-                        if (retcode == MsgStat_OK_NoMoreTags) moreTags = false;
+                        BatchRetCode = ReturnNextTags(DestAddr, ref Tags);
+                        if (BatchRetCode == MsgStat_OK_NoMoreTags) moreTags = false;
                         // A failed batch ends the loop with the tags read so far, and the overall
                         // result becomes MsgStat_OK_MsgERR.
-                        if (retcode < 0)
+                        if (BatchRetCode < 0)
                         {
                             RetCode = MsgStat_OK_MsgERR;
                             break;
                         }
                         // Keeps the highest non-negative status: MsgStat_OK_MsgERR (2) outranks
                         // MsgStat_OK_NoMoreTags (1), which outranks MsgStat_OK (0).
-                        if (retcode > RetCode)
-                            RetCode = retcode;
+                        if (BatchRetCode > RetCode)
+                            RetCode = BatchRetCode;
                     }
                 }
                 // The port is closed after each call that opened it; every call reopens it.
@@ -645,7 +645,7 @@ namespace TagHealthTester
         private int ScanForTags(int DestAddress,
                                 ref ScanTagParms ScanTagParameters, ref TagReturn Tags)
         {
-            int retcode;
+            int TagsPending;
             int RetCode = MsgStat_ERR;
 
             Tags.DetectedTags = 0;
@@ -679,9 +679,9 @@ namespace TagHealthTester
                             // The extraction result is the number of tags still pending. Positive
                             // maps to MsgStat_OK (fetch more), zero to MsgStat_OK_NoMoreTags, and
                             // negative to a format error.
-                            if ((retcode = ExtractReturnedTags(ref m_RS485Packet.InputPckt, ref Tags, true)) > 0)
+                            if ((TagsPending = ExtractReturnedTags(ref m_RS485Packet.InputPckt, ref Tags, true)) > 0)
                                 RetCode = MsgStat_OK;
-                            else if (retcode == 0)
+                            else if (TagsPending == 0)
                                 RetCode = MsgStat_OK_NoMoreTags;
                             else
                                 RetCode = MsgStat_MsgERR;
@@ -697,7 +697,7 @@ namespace TagHealthTester
         /**************/
         private int ReturnNextTags(int DestAddress, ref TagReturn Tags)
         {
-            int retcode;
+            int TagsPending;
             int RetCode = MsgStat_ERR;
 
             if (CreateReturnNextTagsMsg(DestAddress, ref m_RS485Packet.OutputPckt))
@@ -723,9 +723,9 @@ namespace TagHealthTester
                         if (m_RS485Packet.InputPckt.MsgType == RS485Packet.Packet.MsgTypeAck)
                         {
                             // Later batches append to the array sized by the first scan reply.
-                            if ((retcode = ExtractReturnedTags(ref m_RS485Packet.InputPckt, ref Tags, false)) > 0)
+                            if ((TagsPending = ExtractReturnedTags(ref m_RS485Packet.InputPckt, ref Tags, false)) > 0)
                                 RetCode = MsgStat_OK;
-                            else if (retcode == 0)
+                            else if (TagsPending == 0)
                                 RetCode = MsgStat_OK_NoMoreTags;
                             else
                                 RetCode = MsgStat_MsgERR;
@@ -796,24 +796,24 @@ namespace TagHealthTester
                         if (ScanTagParameters.RetExtTagInfo)
                             StatusParams |= (1 << m_MsgDataCmdST_SP_ReturnTagExtInfoPos);
                         // The command byte is stored raw at index 0. The field offsets count from
-                        // the byte after it, hence the +1.
-                        OutputPacket.PcktData[0] = m_MsgDataCmdST;
-                        OutputPacket.PcktData[m_MsgDataCmdST_NumSelectsOff + 1] =
+                        // the byte after it, hence the added m_MsgDataCmd_ParmOff.
+                        OutputPacket.PcktData[m_MsgDataCmd_Off] = m_MsgDataCmdST;
+                        OutputPacket.PcktData[m_MsgDataCmdST_NumSelectsOff + m_MsgDataCmd_ParmOff] =
                                             OutputPacket.EncodeDataByte(ScanTagParameters.NumScans);
-                        OutputPacket.PcktData[m_MsgDataCmdST_TagClassOff + 1] =
+                        OutputPacket.PcktData[m_MsgDataCmdST_TagClassOff + m_MsgDataCmd_ParmOff] =
                                             OutputPacket.EncodeDataByte(ScanTagParameters.TagClass);
-                        OutputPacket.PcktData[m_MsgDataCmdST_MuxChannelOff + 1] =
+                        OutputPacket.PcktData[m_MsgDataCmdST_MuxChannelOff + m_MsgDataCmd_ParmOff] =
                                             OutputPacket.EncodeDataByte(ScanTagParameters.MuxChannel);
-                        OutputPacket.PcktData[m_MsgDataCmdST_ScanParamsOff + 1] =
+                        OutputPacket.PcktData[m_MsgDataCmdST_ScanParamsOff + m_MsgDataCmd_ParmOff] =
                                             OutputPacket.EncodeDataByte(StatusParams);
                         if (ScanTagParameters.UseMask)
                         {
                             // MaskLen is clamped to 0..255, so the byte cast keeps its value. Mask
                             // length and mask bytes go out as hex pairs, not as 6-bit data bytes.
-                            PutValueHexPair(OutputPacket.PcktData, m_MsgDataCmdST_MaskLengthOff + 1,
+                            PutValueHexPair(OutputPacket.PcktData, m_MsgDataCmdST_MaskLengthOff + m_MsgDataCmd_ParmOff,
                                 (byte)ScanTagParameters.MaskLen, true);
                             for (int maskptr = 0; maskptr < maskbytelen; maskptr++)
-                                PutValueHexPair(OutputPacket.PcktData, m_MsgDataCmdST_MaskValueOff + 1 +
+                                PutValueHexPair(OutputPacket.PcktData, m_MsgDataCmdST_MaskValueOff + m_MsgDataCmd_ParmOff +
                                     (maskptr * m_MsgData_HexPerByte),
                                         ScanTagParameters.MaskArray[maskptr], true);
                         }
@@ -836,7 +836,7 @@ namespace TagHealthTester
                 OutputPacket.ClearPcktData();
 
                 // Extend packet data to accomodate message...
-                int pktlen = m_MsgDataCmdRNT_CmdFixedLen + 1;
+                int pktlen = m_MsgDataCmdRNT_CmdFixedLen + m_MsgDataCmd_Len;
                 // The request is only the command byte, with no parameters.
                 if (OutputPacket.ExtendPcktDataLen(pktlen))
                 {
@@ -858,7 +858,7 @@ namespace TagHealthTester
                     if (RetCode)
                     {
 
-                        OutputPacket.PcktData[0] = m_MsgDataCmdRNT;
+                        OutputPacket.PcktData[m_MsgDataCmd_Off] = m_MsgDataCmdRNT;
 
                     }
                 }
@@ -1056,25 +1056,25 @@ namespace TagHealthTester
                         byte StatusParams = (byte)(GetTagDataParameters.PowerLevel & m_MsgDataCmdGTD_RP_PowerLevelMsk);
                         if (GetTagDataParameters.UseMask)
                             StatusParams |= (1 << m_MsgDataCmdGTD_RP_ReadUsingMaskPos);
-                        OutputPacket.PcktData[0] = m_MsgDataCmdGTD;
-                        OutputPacket.PcktData[m_MsgDataCmdGTD_NumReadsOff + 1] =
+                        OutputPacket.PcktData[m_MsgDataCmd_Off] = m_MsgDataCmdGTD;
+                        OutputPacket.PcktData[m_MsgDataCmdGTD_NumReadsOff + m_MsgDataCmd_ParmOff] =
                                             OutputPacket.EncodeDataByte(GetTagDataParameters.NumReads);
-                        OutputPacket.PcktData[m_MsgDataCmdGTD_TagClassOff + 1] =
+                        OutputPacket.PcktData[m_MsgDataCmdGTD_TagClassOff + m_MsgDataCmd_ParmOff] =
                                             OutputPacket.EncodeDataByte(GetTagDataParameters.TagClass);
-                        OutputPacket.PcktData[m_MsgDataCmdGTD_MuxChannelOff + 1] =
+                        OutputPacket.PcktData[m_MsgDataCmdGTD_MuxChannelOff + m_MsgDataCmd_ParmOff] =
                                             OutputPacket.EncodeDataByte(GetTagDataParameters.MuxChannel);
-                        OutputPacket.PcktData[m_MsgDataCmdGTD_ReadParamsOff + 1] =
+                        OutputPacket.PcktData[m_MsgDataCmdGTD_ReadParamsOff + m_MsgDataCmd_ParmOff] =
                                             OutputPacket.EncodeDataByte(StatusParams);
-                        OutputPacket.PcktData[m_MsgDataCmdGTD_DatasetOff + 1] =
+                        OutputPacket.PcktData[m_MsgDataCmdGTD_DatasetOff + m_MsgDataCmd_ParmOff] =
                                             OutputPacket.EncodeDataByte(GetTagDataParameters.Dataset);
                         if (GetTagDataParameters.UseMask)
                         {
                             // Mask length sits at packet index 6 and the mask bytes from index 8,
                             // after the command byte and dataset field.
-                            PutValueHexPair(OutputPacket.PcktData, m_MsgDataCmdGTD_MaskLengthOff + 1,
+                            PutValueHexPair(OutputPacket.PcktData, m_MsgDataCmdGTD_MaskLengthOff + m_MsgDataCmd_ParmOff,
                                 (byte)GetTagDataParameters.MaskLen, true);
                             for (int maskptr = 0; maskptr < maskbytelen; maskptr++)
-                                PutValueHexPair(OutputPacket.PcktData, m_MsgDataCmdGTD_MaskValueOff + 1 +
+                                PutValueHexPair(OutputPacket.PcktData, m_MsgDataCmdGTD_MaskValueOff + m_MsgDataCmd_ParmOff +
                                     (maskptr * m_MsgData_HexPerByte),
                                         GetTagDataParameters.MaskArray[maskptr], true);
                         }
@@ -1105,7 +1105,7 @@ namespace TagHealthTester
                     // First byte is the dataset number. The rest must be whole 4-character hex
                     // words, so 9 data bytes give 2 words and 10 are rejected. No data gives an
                     // empty array and success.
-                    TagDataset.Dataset = InputPacket.DecodeDataByte(InputPacket.PcktData[0]);
+                    TagDataset.Dataset = InputPacket.DecodeDataByte(InputPacket.PcktData[m_MsgDataRspGTD_DatasetRetOff]);
                     int datalen = InputPacket.PcktDataLen - m_MsgDataRspGTD_DatasetRetLen;
                     int datawordlen = datalen / m_MsgData_HexPerWord;
 
@@ -1688,8 +1688,8 @@ namespace TagHealthTester
                 {
                     if (Offset >= 0)
                     {
-                        // Reserves three bytes, the encoded check length (2 + 1).
-                        if (MsgBuffer.ExtendSerMsgLen(Offset + m_MsgChecksumLength + 1))
+                        // Reserves the encoded check length, three bytes.
+                        if (MsgBuffer.ExtendSerMsgLen(Offset + m_MsgChecksumEncLength))
                         {
                             RetStat = true;
                             int ChkLo = (Checksum & m_MsgChecksumByteMask);
@@ -1700,14 +1700,14 @@ namespace TagHealthTester
                             // 0-3, and enc3 holds hi bits 4-7. This keeps the check characters
                             // clear of start and terminator bytes.
                             MsgBuffer.SerMsgBuf[Offset + m_MsgChecksumEnc1Off] =
-                                            OutputPckt.EncodeDataByte(ChkLo & 0x3F);
+                                            OutputPckt.EncodeDataByte(ChkLo & m_MsgEnc1Chk1Mask);
                             MsgBuffer.SerMsgBuf[Offset + m_MsgChecksumEnc2Off] =
                                             OutputPckt.EncodeDataByte(
-                                                ((ChkLo & m_MsgEnc2Chk1Mask) >> 6) | ((ChkHi & m_MsgEnc2Chk2Mask) << 2)
+                                                ((ChkLo & m_MsgEnc2Chk1Mask) >> m_MsgEnc2Chk1Pos) | ((ChkHi & m_MsgEnc2Chk2Mask) << m_MsgEnc2Chk2EncPos)
                                             );
                             MsgBuffer.SerMsgBuf[Offset + m_MsgChecksumEnc3Off] =
                                             OutputPckt.EncodeDataByte(
-                                                (ChkHi & m_MsgEnc3Chk2Mask) >> 4
+                                                (ChkHi & m_MsgEnc3Chk2Mask) >> m_MsgEnc3Chk2Pos
                                             );
                         }
                     }
@@ -1734,9 +1734,9 @@ namespace TagHealthTester
                             // overwrite the first two encoded positions. The length is then cut to
                             // end after them so the checksum pass covers them.
                             int ChkLo = InputPckt.DecodeDataByte(MsgBuffer.SerMsgBuf[Offset + m_MsgChecksumEnc1Off]);
-                            ChkLo |= InputPckt.DecodeDataByte(MsgBuffer.SerMsgBuf[Offset + m_MsgChecksumEnc2Off]) << 6;
-                            int ChkHi = InputPckt.DecodeDataByte(MsgBuffer.SerMsgBuf[Offset + m_MsgChecksumEnc2Off]) >> 2;
-                            ChkHi |= InputPckt.DecodeDataByte(MsgBuffer.SerMsgBuf[Offset + m_MsgChecksumEnc3Off]) << 4;
+                            ChkLo |= InputPckt.DecodeDataByte(MsgBuffer.SerMsgBuf[Offset + m_MsgChecksumEnc2Off]) << m_MsgEnc2Chk1Pos;
+                            int ChkHi = InputPckt.DecodeDataByte(MsgBuffer.SerMsgBuf[Offset + m_MsgChecksumEnc2Off]) >> m_MsgEnc2Chk2EncPos;
+                            ChkHi |= InputPckt.DecodeDataByte(MsgBuffer.SerMsgBuf[Offset + m_MsgChecksumEnc3Off]) << m_MsgEnc3Chk2Pos;
                             MsgBuffer.SerMsgBuf[Offset + m_MsgChecksum1Off] = (byte)ChkLo;
                             MsgBuffer.SerMsgBuf[Offset + m_MsgChecksum2Off] = (byte)ChkHi;
                             MsgBuffer.SerMsgLen = Offset + m_MsgChecksumLength;
@@ -1776,7 +1776,7 @@ namespace TagHealthTester
                 #endregion
 
                 #region private_var
-                int Temp1;					// Working variable for the message number...
+                int m_NextMsgNum;			// Working variable for the message number...
                 #endregion
 
 
@@ -1879,10 +1879,10 @@ namespace TagHealthTester
                 {
                     // Message numbers run 0..63 and wrap to 0, matching the 6 bits an encoded
                     // header byte carries.
-                    Temp1 = MsgNum;
-                    Temp1++;
-                    if (Temp1 > m_MsgNumMax) Temp1 = m_MsgNumMin;
-                    MsgNum = Temp1;
+                    m_NextMsgNum = MsgNum;
+                    m_NextMsgNum++;
+                    if (m_NextMsgNum > m_MsgNumMax) m_NextMsgNum = m_MsgNumMin;
+                    MsgNum = m_NextMsgNum;
                 }
 
                 public void ClearPcktData()
@@ -2111,7 +2111,7 @@ namespace TagHealthTester
                                     // ReadTimeout applies to each byte, so the wait ends only
                                     // after 3000 ms with no byte at all. Steady unrelated traffic
                                     // keeps it reading. Bytes outside a frame are ignored.
-                                    c = (int)m_ComPort.ReadByte();
+                                    c = m_ComPort.ReadByte();
                                 }
                                 catch (TimeoutException)
                                 {
