@@ -499,7 +499,7 @@ namespace TagHealthTester {
 			// The four arcs run clockwise from the top-left corner, each in a 29 x 29 square in
 			// its corner. For a 100 x 50 control, the right-hand squares start at x = 71 and the
 			// bottom ones at y = 21.
-			gp.AddArc(new Rectangle(0, 0,(int) m_iDefaultBorderArcRadius, (int)m_iDefaultBorderArcRadius),
+			gp.AddArc(new Rectangle(0, 0, m_iDefaultBorderArcRadius, m_iDefaultBorderArcRadius),
 				180F, 90F);
 			gp.AddArc(new Rectangle(this.Width - m_iDefaultBorderArcRadius, 0,
 				m_iDefaultBorderArcRadius, m_iDefaultBorderArcRadius), 270F, 90F);

@@ -82,7 +82,6 @@ namespace TagHealthTester
             DoubleBuffered = true;
 
             BorderStyle = System.Windows.Forms.BorderStyle.None;
-            DoubleBuffered = true;
 
             // The selector bounds are computed once, from this default size: 200 by 125 less a 10
             // edge on each side gives 180 by 105 at (10,10).
@@ -256,7 +255,7 @@ namespace TagHealthTester
                     }
                     else
                     {
-                        m_COMPortButtons.Add(new Button(string.Format(""), l_CurrentRegion, l_CurrentPath, true));
+                        m_COMPortButtons.Add(new Button(string.Empty, l_CurrentRegion, l_CurrentPath, true));
                     }
 
                     l_iCurrentIndex++;

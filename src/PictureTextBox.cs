@@ -84,7 +84,7 @@ namespace TagHealthTester
         private Brush m_BevelBrush = null;
         
         /* Spacing for Scan line efect */
-        private float m_fNumScanLines;
+        private float m_fScanLineSpacing;
 
         /* Brush and path for up/down indicator */
         private Brush m_UpDownIndicatorBrush = null;
@@ -174,10 +174,9 @@ namespace TagHealthTester
 
             /* Prepare Scan line Effect */
             m_ScanLinePen = new Pen(Color.FromArgb(64, 128, 255, 0), 1f);
-            // This holds the spacing between scan lines rather than a count: 240 / 30 = 8 pixels.
-            // It is computed once, so resizing changes how many lines are drawn but not their
-            // spacing.
-            m_fNumScanLines = (float)Height / m_iNumScanLines;
+            // 240 / 30 = 8 pixels. It is computed once, so resizing changes how many lines are
+            // drawn but not their spacing.
+            m_fScanLineSpacing = (float)Height / m_iNumScanLines;
 
             /* Prepare Indicator bar */
             Rectangle l_IndicatorBarBounds = 
@@ -547,7 +546,7 @@ namespace TagHealthTester
             pe.Graphics.FillPath(m_BevelBrush, m_BevelPath);
 
             /* Draw the scan line overlay effect */
-            for (float i = 0; i < this.Height; i += m_fNumScanLines)
+            for (float i = 0; i < this.Height; i += m_fScanLineSpacing)
             {
                 // Scan lines cross the full width. The outline, indicator bar and boxes are drawn
                 // afterwards and cover them.
@@ -585,7 +584,7 @@ namespace TagHealthTester
 
                 /* Draw the text lines in a visible window drawn based on indices */
                 pe.Graphics.DrawString(m_sDrawnText , m_TextFont, m_TextBrush, 
-                    (RectangleF)m_TextBounds, l_TextFormat);
+                    m_TextBounds, l_TextFormat);
                 l_TextFormat.Dispose();
             }
 
@@ -617,7 +616,7 @@ namespace TagHealthTester
                 {
                     // The last step is clamped to the remaining gap. For example, with the top at
                     // 23 and the box bottom at 20, the bar moves 3 instead of 5.
-                    float l_fAmountToWrapBoundaries = (float)l_PositionBounds.Top - (float)m_IndicatorUpBounds.Bottom;
+                    float l_fAmountToWrapBoundaries = l_PositionBounds.Top - m_IndicatorUpBounds.Bottom;
 
                     if (l_fAmountToWrapBoundaries < m_iPositionBarStepIncrement)
                     {
@@ -651,7 +650,7 @@ namespace TagHealthTester
                 // box. There the condition fails and the bar stops.
                 if (l_PositionBounds.Bottom < m_IndicatorDownBounds.Top)
                 {
-                    float l_fAmountToWrapBoundaries = ((float)m_IndicatorDownBounds.Top - (float)l_PositionBounds.Bottom);
+                    float l_fAmountToWrapBoundaries = (m_IndicatorDownBounds.Top - l_PositionBounds.Bottom);
 
                     if (l_fAmountToWrapBoundaries < m_iPositionBarStepIncrement)
                     {

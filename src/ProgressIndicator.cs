@@ -25,7 +25,7 @@ namespace TagHealthTester
         private const ushort m_iDefaultEdgeGap = 10;                                                    //Default edge gap amount between outer edges of the control and circle
         private const ushort m_iDefaultNumSections = 12;                                                //Default number of sections in the wheel
         private const float m_fDefaultSeparatorAngle = 10.0f;                                            //Default separator amount in degrees
-        private const ushort m_fDefaultInnerArcDiameter = (m_iDefaultHeight - (m_iDefaultEdgeGap * 8));   //Diameter of the inner arc of the circular band
+        private const ushort m_iDefaultInnerArcDiameter = (m_iDefaultHeight - (m_iDefaultEdgeGap * 8));   //Diameter of the inner arc of the circular band
         private const ushort m_iDefaultGlowIntensity = 15;                                               //Default 'out glow' thickness
         private const ushort m_iExtrudeBackCircle = 10;                                                  //Extrusion distance of back circle from the outer edge of the circular band
         private const string m_sDefaultFont = "Arial";                                                   //Default font name for percentage text
@@ -136,7 +136,7 @@ namespace TagHealthTester
             }
             set
             {
-                if(value > 0 && value < 360)
+                if(value > 0 && value < m_fCircDegTotal)
                 {
                     m_fSeparatorAngle = value;
                 }
@@ -220,7 +220,7 @@ namespace TagHealthTester
             m_bDrawGlow = false;
 
             m_OuterRectangle = new Rectangle(0, 0, m_iDefaultWidth, m_iDefaultHeight);
-            m_InnerRectangle = new Rectangle(m_iDefaultEdgeGap * 4, m_iDefaultEdgeGap * 4, m_fDefaultInnerArcDiameter, m_fDefaultInnerArcDiameter);
+            m_InnerRectangle = new Rectangle(m_iDefaultEdgeGap * 4, m_iDefaultEdgeGap * 4, m_iDefaultInnerArcDiameter, m_iDefaultInnerArcDiameter);
             // The outer back circle fills the whole 280 pixel control, radius 140, reaching 10
             // pixels beyond the band's outer radius of 130.
             m_OuterCircleRectangle = new Rectangle(0, 0, m_iDefaultWidth, m_iDefaultHeight);
@@ -351,8 +351,8 @@ namespace TagHealthTester
             // The band geometry comes from the default constants, not the current Width and
             // Height. Outer radius is 130 and inner radius 90 about the centre (140, 140), so the
             // band is 40 pixels thick.
-            l_OuterRect = new Rectangle(m_iDefaultEdgeGap, m_iDefaultEdgeGap, (int)(m_iDefaultWidth - (m_iDefaultEdgeGap * 2)), (int)(m_iDefaultHeight - (m_iDefaultEdgeGap * 2)));
-            l_InnerRect = new Rectangle(m_iDefaultEdgeGap * 5, m_iDefaultEdgeGap * 5, (int)(m_iDefaultWidth - (m_iDefaultEdgeGap * 10)), (int)(m_iDefaultHeight - (m_iDefaultEdgeGap * 10)));
+            l_OuterRect = new Rectangle(m_iDefaultEdgeGap, m_iDefaultEdgeGap, m_iDefaultWidth - (m_iDefaultEdgeGap * 2), m_iDefaultHeight - (m_iDefaultEdgeGap * 2));
+            l_InnerRect = new Rectangle(m_iDefaultEdgeGap * 5, m_iDefaultEdgeGap * 5, m_iDefaultWidth - (m_iDefaultEdgeGap * 10), m_iDefaultHeight - (m_iDefaultEdgeGap * 10));
 
             float l_EndX, l_EndY, l_StartX, l_StartY;
             if (m_IndicatorPaths != null)
@@ -433,13 +433,11 @@ namespace TagHealthTester
             // text sits on a darker background than the ring.
             pe.Graphics.FillPath(m_InnerBackCircleBrush, m_BackDrawPath);
             ushort l_Count;
-            GraphicsPath l_Path;
             if (m_bPercentageMode)
             {
                 l_Count = 0;
-                foreach (GraphicsPath l_BasePath in m_IndicatorPaths)
+                foreach (GraphicsPath l_Path in m_IndicatorPaths)
                 {
-                    l_Path = l_BasePath;
                     // Unlit sections are visible only when DrawBorder is set; without it only lit
                     // sections are painted. The translucent fill goes over the outline and tints
                     // its inner half.
@@ -528,9 +526,8 @@ namespace TagHealthTester
                 // empties from its far end. With 12 sections and a count of 9, sections 0 to 8 are
                 // lit and 9 to 11 are dark.
                 l_Count = m_iCountDownVal;
-                foreach (GraphicsPath l_BasePath in m_IndicatorPaths)
+                foreach (GraphicsPath l_Path in m_IndicatorPaths)
                 {
-                    l_Path = l_BasePath;
                     if (m_bDrawBorder)
                     {
                         pe.Graphics.DrawPath(m_BorderPenOutline, l_Path);

@@ -212,8 +212,8 @@ namespace TagHealthTester
 
 		    // Value 63 gives 0, so the whole track is filled. Value 0 gives 441, so a 7 px band at
 		    // the bottom is still filled.
-		    UInt32 iHeight = (UInt32)((m_iDefaultMaxValue - Value) * m_iTickSpacing);
-		    pe.Graphics.FillRectangle(m_InnerFillBrush, new Rectangle( m_TrackBarBounds.Left, m_TrackBarBounds.Top + (Int32)iHeight, m_TrackBarBounds.Width, m_TrackBarBounds.Height - (Int32)iHeight));
+		    Int32 iHeight = (m_iDefaultMaxValue - Value) * m_iTickSpacing;
+		    pe.Graphics.FillRectangle(m_InnerFillBrush, new Rectangle( m_TrackBarBounds.Left, m_TrackBarBounds.Top + iHeight, m_TrackBarBounds.Width, m_TrackBarBounds.Height - iHeight));
 
 		    Int32 iTickY = m_TrackBarBounds.Top + m_iTickSpacing;
 		    // This draws 63 lines at Top + 7 through Top + 441, dividing the track into 64 bands.
@@ -228,8 +228,8 @@ namespace TagHealthTester
 
 		    // The black copy is drawn 2 px down and right before the white copy, so it shows as a
 		    // shadow. Drawing them in the other order would hide the white text.
-		    pe.Graphics.DrawString(string.Format("{0}", Value), m_TextFont, m_TextShadowBrush, m_OffsetBounds, m_FontFormat);
-		    pe.Graphics.DrawString(string.Format("{0}", Value), m_TextFont, m_TextBrush, m_TextBounds, m_FontFormat);
+		    pe.Graphics.DrawString(Value.ToString(), m_TextFont, m_TextShadowBrush, m_OffsetBounds, m_FontFormat);
+		    pe.Graphics.DrawString(Value.ToString(), m_TextFont, m_TextBrush, m_TextBounds, m_FontFormat);
 
 
 		    base.OnPaint(pe);
