@@ -54,7 +54,7 @@ namespace TagHealthTester {
 		/// AddArc takes this as the side of each corner's bounding square, so the rounded corners
 		/// have a radius of 14.5 px.
 		/// </summary>
-		private const ushort m_iDefaultBorderArcRadius = 29;
+		private const ushort m_iDefaultBorderArcDiameter = 29;
 		private const ushort m_iDefaultStepSize = 1;
 		private const FrameRate m_iDefaultTimerTickPeriod = FrameRate.FPS20;
 
@@ -499,15 +499,15 @@ namespace TagHealthTester {
 			// The four arcs run clockwise from the top-left corner, each in a 29 x 29 square in
 			// its corner. For a 100 x 50 control, the right-hand squares start at x = 71 and the
 			// bottom ones at y = 21.
-			gp.AddArc(new Rectangle(0, 0, m_iDefaultBorderArcRadius, m_iDefaultBorderArcRadius),
+			gp.AddArc(new Rectangle(0, 0, m_iDefaultBorderArcDiameter, m_iDefaultBorderArcDiameter),
 				180F, 90F);
-			gp.AddArc(new Rectangle(this.Width - m_iDefaultBorderArcRadius, 0,
-				m_iDefaultBorderArcRadius, m_iDefaultBorderArcRadius), 270F, 90F);
-			gp.AddArc(new Rectangle(this.Width - m_iDefaultBorderArcRadius,
-				this.Height - m_iDefaultBorderArcRadius, m_iDefaultBorderArcRadius,
-				m_iDefaultBorderArcRadius), 0F, 90F);
-			gp.AddArc(new Rectangle(0, this.Height - m_iDefaultBorderArcRadius,
-				m_iDefaultBorderArcRadius, m_iDefaultBorderArcRadius), 90F, 90F);
+			gp.AddArc(new Rectangle(this.Width - m_iDefaultBorderArcDiameter, 0,
+				m_iDefaultBorderArcDiameter, m_iDefaultBorderArcDiameter), 270F, 90F);
+			gp.AddArc(new Rectangle(this.Width - m_iDefaultBorderArcDiameter,
+				this.Height - m_iDefaultBorderArcDiameter, m_iDefaultBorderArcDiameter,
+				m_iDefaultBorderArcDiameter), 0F, 90F);
+			gp.AddArc(new Rectangle(0, this.Height - m_iDefaultBorderArcDiameter,
+				m_iDefaultBorderArcDiameter, m_iDefaultBorderArcDiameter), 90F, 90F);
 			gp.CloseAllFigures();
 
 			// Setup the region to be rendered within - consistent with the controls bsae border

@@ -19,7 +19,7 @@ namespace TagHealthTester
         private const ushort m_iDefaultFontSize = 16;
         private const float m_fDefaultEdgeOffset = 10.0f;
         private const ushort m_iNumComPorts = 5;
-        private const ushort m_iDefaultCornerRadius = 20;
+        private const ushort m_iDefaultCornerDiameter = 20;
         #endregion m_rDefaults
 
         #region m_rMemberVariables
@@ -238,13 +238,13 @@ namespace TagHealthTester
                 {
                     var l_CurrentPath = new GraphicsPath();
 
-                    // Each corner arc's bounding square is m_iDefaultCornerRadius (20) across, so
+                    // Each corner arc's bounding square is m_iDefaultCornerDiameter (20) across, so
                     // the rounding has a 10-unit radius. Regions narrower or shorter than 20 get
                     // overlapping arcs.
-                    l_CurrentPath.AddArc(l_CurrentRegion.Left, l_CurrentRegion.Top, m_iDefaultCornerRadius, m_iDefaultCornerRadius, 180, 90);
-                    l_CurrentPath.AddArc(l_CurrentRegion.Right - m_iDefaultCornerRadius, l_CurrentRegion.Top, m_iDefaultCornerRadius, m_iDefaultCornerRadius, 270, 90);
-                    l_CurrentPath.AddArc(l_CurrentRegion.Right - m_iDefaultCornerRadius, l_CurrentRegion.Bottom - m_iDefaultCornerRadius, m_iDefaultCornerRadius, m_iDefaultCornerRadius, 0, 90);
-                    l_CurrentPath.AddArc(l_CurrentRegion.Left, l_CurrentRegion.Bottom - m_iDefaultCornerRadius, m_iDefaultCornerRadius, m_iDefaultCornerRadius, 90, 90);
+                    l_CurrentPath.AddArc(l_CurrentRegion.Left, l_CurrentRegion.Top, m_iDefaultCornerDiameter, m_iDefaultCornerDiameter, 180, 90);
+                    l_CurrentPath.AddArc(l_CurrentRegion.Right - m_iDefaultCornerDiameter, l_CurrentRegion.Top, m_iDefaultCornerDiameter, m_iDefaultCornerDiameter, 270, 90);
+                    l_CurrentPath.AddArc(l_CurrentRegion.Right - m_iDefaultCornerDiameter, l_CurrentRegion.Bottom - m_iDefaultCornerDiameter, m_iDefaultCornerDiameter, m_iDefaultCornerDiameter, 0, 90);
+                    l_CurrentPath.AddArc(l_CurrentRegion.Left, l_CurrentRegion.Bottom - m_iDefaultCornerDiameter, m_iDefaultCornerDiameter, m_iDefaultCornerDiameter, 90, 90);
                     l_CurrentPath.CloseAllFigures();
 
                     // Regions beyond the name count become blank buttons with an empty name. With

@@ -563,7 +563,7 @@ namespace TagHealthTester
             List<byte> MissingTags = null;
 
             // Get the tag test info index
-            int TagTestInfoIndex = GetTagTestInfoIndex(ApparelType, -1);
+            int TagTestInfoIndex = GetTagTestInfoIndex(ApparelType, TagTestInfo.TagTypeAny);
 
             OnOutputConsole("--- Testing Tags ---", true);
 
@@ -587,7 +587,7 @@ namespace TagHealthTester
             else
             {
                 PerformedTest = true;
-                RFID_RS485 RFIDCom = new RFID_RS485(SrcAddr, 0);
+                RFID_RS485 RFIDCom = new RFID_RS485(SrcAddr, m_OpBroadcastAddr);
 
                 m_TagIDs.Clear();
                 m_DominantTagPositions.Clear();

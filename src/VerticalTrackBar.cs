@@ -13,7 +13,7 @@ namespace TagHealthTester
         private const ushort m_iDefaultMinValue = 0;
         private const ushort m_iDefaultWidth = 60;
         private const ushort m_iDefaultHeight = 484;
-        private const ushort m_iDefaultCornerRadius = 15;
+        private const ushort m_iDefaultCornerDiameter = 15;
         private const ushort m_iDefaultControlEdgeOffset = 8;
         private const string m_sDefaultFont = "Arial";
         private const ushort m_iDefaultFontSize = 20;
@@ -195,11 +195,11 @@ namespace TagHealthTester
 		    m_TrackBarPath = new GraphicsPath();
 
 		    // paint from iLeft, iTop, then rotate clockwise
-		    m_TrackBarPath.AddArc(m_TrackBarBounds.Left, m_TrackBarBounds.Top, m_iDefaultCornerRadius, m_iDefaultCornerRadius, 180, 90);
+		    m_TrackBarPath.AddArc(m_TrackBarBounds.Left, m_TrackBarBounds.Top, m_iDefaultCornerDiameter, m_iDefaultCornerDiameter, 180, 90);
 		    // The corner size is the arc's bounding box, so each corner has a 7.5 px radius.
-		    m_TrackBarPath.AddArc(m_TrackBarBounds.Right - m_iDefaultCornerRadius, m_TrackBarBounds.Top, m_iDefaultCornerRadius, m_iDefaultCornerRadius, 270, 90);
-		    m_TrackBarPath.AddArc(m_TrackBarBounds.Right - m_iDefaultCornerRadius, m_TrackBarBounds.Top + m_TrackBarBounds.Height - m_iDefaultCornerRadius, m_iDefaultCornerRadius, m_iDefaultCornerRadius, 0, 90);
-		    m_TrackBarPath.AddArc(m_TrackBarBounds.Left, m_TrackBarBounds.Bottom - m_iDefaultCornerRadius, m_iDefaultCornerRadius, m_iDefaultCornerRadius, 90, 90);
+		    m_TrackBarPath.AddArc(m_TrackBarBounds.Right - m_iDefaultCornerDiameter, m_TrackBarBounds.Top, m_iDefaultCornerDiameter, m_iDefaultCornerDiameter, 270, 90);
+		    m_TrackBarPath.AddArc(m_TrackBarBounds.Right - m_iDefaultCornerDiameter, m_TrackBarBounds.Top + m_TrackBarBounds.Height - m_iDefaultCornerDiameter, m_iDefaultCornerDiameter, m_iDefaultCornerDiameter, 0, 90);
+		    m_TrackBarPath.AddArc(m_TrackBarBounds.Left, m_TrackBarBounds.Bottom - m_iDefaultCornerDiameter, m_iDefaultCornerDiameter, m_iDefaultCornerDiameter, 90, 90);
 		    m_TrackBarPath.CloseAllFigures();
 		}
 
