@@ -63,10 +63,10 @@ namespace TagHealthTester.Tests
 		public void RightArrowMovesEveryPictureOnePlaceAfterAScan()
 		{
 			using (FrmMain l_FrmMain = new FrmMain()) {
-				// Start puts the arrows on frame 2, in which their clicks are ignored.
+				// Start puts the arrows on the ghosted frame, in which their clicks are ignored.
 				AnimatedPictureBox l_RightArrow = (AnimatedPictureBox)l_FrmMain.Controls["DlgAnimPicBoxRightArrow"];
 				l_RightArrow.SetupGifImage(new MemoryStream(m_abThreeFrameGif));
-				l_RightArrow.SetCurrentFrame(2);
+				l_RightArrow.SetCurrentFrame((int)AnimatedPictureBox.Keyframes.GHOSTEDARROW);
 				l_FrmMain.HandleTagTesterStopped();
 				Point[] l_aBefore = Array.ConvertAll(m_asApparel, l_sName => l_FrmMain.Controls[l_sName].Location);
 				ClickOn(l_FrmMain, "DlgAnimPicBoxRightArrow");
